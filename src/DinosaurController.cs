@@ -477,7 +477,7 @@ public class DinosaurController : MonoBehaviour
 
         if (_other.GetComponent<PickUp>() && !_other.GetComponent<PickUp>().mHasBeenHit)
         {
-            if (_other.GetComponent<PickUp>().mType == PickUp.PickUpType.studs)
+            if (_other.GetComponent<PickUp>().mType == PickUp.PickUpType.stud)
             {
                 UIManager.instance.AddStuds(_other.GetComponent<PickUp>().studAmount, _other.gameObject);
                 SoundManager.instance.PlayClip(SoundManager.instance.mStudPickup[UnityEngine.Random.Range(0, SoundManager.instance.mStudPickup.Count)],
