@@ -435,7 +435,7 @@ public class UIManager : MonoBehaviour {
     void ChangeGameStateToStart()
     {
 
-        if (GameManager.instance.currentState == GameManager.GameState.preLaunch)
+        if (GameManager.instance.currentState == GameManager.GameState.idle)
         {
             GameManager.instance.currentState = GameManager.GameState.preLaunch;
         }
