@@ -59,6 +59,7 @@ public class Cage : MonoBehaviour {
 	public void BreakTrap() {
 
 		mTrappedTime = 0;
+		mTrapped = false;
 
         if (UIManager.instance.mTrappedKeyboardAnim)
         {

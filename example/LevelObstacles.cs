@@ -1,0 +1,121 @@
+using UnityEngine;
+
+/// <summary>What the dinosaur meets on the level: obstacles, pickups, the cage, the kill volume and the scene helpers.</summary>
+public static partial class Scenes
+{
+    static Obstacle Obstacle(GameObject go, float rage, int points)
+    {
+        Obstacle o = Add<Obstacle>(go);
+        o.mRageInc = rage;
+        o.mPointsInc = points;
+        return o;
+    }
+
+    static GameObject At(GameObject go, float z)
+    {
+        go.transform.position = new Vector3(0, 0, z);
+        return go;
+    }
+
+    static void LevelObstacles(GameManager gm)
+    {
+        GameObject fence = At(Physical("Fence", null, true, false), 50);
+        Obstacle(fence, 10, 50).mIsFence = true;
+        for (int i = 0; i < 3; i++) Physical("FencePiece" + i, fence.transform, false, true, false);
+
+        Obstacle(At(Physical("Tree", null, false, false), 60), 5, 20);
+        Obstacle(At(Physical("Mud", null, true, false), 70), 8, 0);
+
+        GameObject row = At(Obj("ElectricFences"), 120);
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject electric = Physical("ElectricFence" + i, row.transform, false, false);
+            Obstacle o = Obstacle(electric, 0, 0);
+            o.mIsElectric = true;
+            o.mRageDecreasePercentageOfMax = 20;
+            o.mElectricityGO = Obj("Electricity", electric.transform);
+            Particles("ElectricalShort", electric.transform);
+            Physical("ElectricWire" + i, electric.transform, false, false);
+        }
+        GameObject generator = Physical("Generator", row.transform, false, false);
+        Source(generator, Clip("GeneratorHum"));
+        Obstacle(generator, 10, 100).mIsGenerator = true;
+        Physical("GeneratorBox", generator.transform, false, false);
+
+        GameObject bad = At(Physical("BadObstacle", null, true, false), 150);
+        Obstacle(bad, 5, 30);
+        Add<BadObstacle>(bad).rageDecreasePercentageOfMax = 20;
+        Physical("BadObstaclePiece", bad.transform, false, true);
+        Particles("BadObstacleSparks", bad.transform);
+
+        GameObject rock = At(Physical("Rock", null, false, false), 170);
+        Obstacle(rock, 5, 20);
+        Add<ObstacleChild>(Physical("RockPiece", rock.transform, false, true));
+
+        Physical("Ball", At(Obj("gyroball"), 200).transform, false, true);
+
+        for (int i = 0; i < 3; i++)
+        {
+            PickUp stud = Add<PickUp>(At(Physical("Stud" + i, null, true, false), 80 + i * 5));
+            stud.mType = PickUp.PickUpType.stud;
+            stud.studAmount = 10;
+            stud.mShouldSpin = true;
+        }
+        foreach (string name in new[] { "Legs2", "Head3", "Body4" })
+        {
+            GameObject go = At(Physical(name, null, true, false), 250);
+            PickUp upgrade = Add<PickUp>(go);
+            upgrade.mType = PickUp.PickUpType.upgrade;
+            upgrade.mUpgradeType.type = (UpgradeType.Upgrade)System.Enum.Parse(typeof(UpgradeType.Upgrade), name);
+            upgrade.mUIMaterial = new Material("UpgradeUI");
+            GameObject model = Obj("Model", go.transform);
+            Add<Animator>(model);
+            Add<MeshRenderer>(model);
+            Obj("Glow", model.transform);
+        }
+
+        GameObject targets = Obj("ObjTargets");
+        foreach (string name in new[] { "treetarget", "gyrotarget", "fencetarget", "secondfencetarget" })
+            Physical(name, targets.transform, true, false);
+
+        GameObject trap = At(Obj("CageTrap"), 300);
+        Add<Animator>(trap);
+        GameObject cage = Physical("Cage", trap.transform, true, false);
+        for (int i = 0; i < 2; i++) Physical("CageBar" + i, cage.transform, false, true, false).rigidbody.useGravity = false;
+        Particles("CageSparks", cage.transform);
+        Add<Cage>(cage);
+
+        Add<KillVolume>(At(Physical("KillVolume", null, true, false), 400));
+
+        Add<MiniFigAnimationCalls>(Obj("MiniFig"));
+        GameObject sign = Obj("SortedSign");
+        Add<MeshRenderer>(sign);
+        SetSorting sorting = Add<SetSorting>(sign);
+        sorting.mSortingLayer = "Foreground";
+        sorting.mSortingOrder = 3;
+        ParticleSystem sparks = Particles("StudParticles", null);
+        sparks.Play();
+        Add<MoveParticlesToLocation>(sparks.gameObject).mVelocityFactor = 10;
+        ObjectPainter painter = Add<ObjectPainter>(Obj("ObjectPainter"));
+        painter.objectToPaint = fence;
+        painter.maxRotation = new Vector3(0, 360, 0);
+    }
+
+    /// <summary>The hero test scene that PlayerAI loads again when the hero dies.</summary>
+    static void Hero()
+    {
+        GameObject hero = Physical("Batman", null, false, true);
+        Add<Animator>(hero);
+        Add<PlayerAI>(hero);
+        Physical("Sword", hero.transform, false, false).transform.localPosition = new Vector3(1, 1, 1);
+        Add<GUIText>(Obj("GUI Text"));
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject enemy = Physical("Enemy" + i, null, false, true);
+            enemy.transform.position = new Vector3(i * 5 - 5, 0, 20);
+            Add<Animator>(enemy);
+            Add<NavMeshAgent>(enemy);
+            Add<EnemyAI>(enemy);
+        }
+    }
+}
