@@ -1,0 +1,29 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Runs in the level scene, with saved progress or none.</summary>
+public abstract class LevelTest : GameTest
+{
+    protected const string Level = "JurassicWorldLevel";
+
+    protected static GameObject Dino { get { return GameManager.instance.mCurrentDinoGO; } }
+
+    protected static DinosaurController Controller { get { return GameManager.instance.mCurrentDinoController; } }
+
+    /// <summary>A player who has played before: tier 1 parts, base stats 1, the tree tutorial done.</summary>
+    protected static void SavedProgress()
+    {
+        foreach (string key in new[] { "Legs1", "Head1", "Body1", "LegsCurrent", "HeadCurrent", "BodyCurrent",
+            "DestructionBaseStat", "RageBaseStat", "TurningBaseStat", "Destruction", "Rage", "Turning", "FirstTime", "treetarget" })
+            PlayerPrefs.SetInt(key, 1);
+    }
+
+    /// <summary>Through the short intro (treetarget 1) to preLaunch, then Space.</summary>
+    protected static void Launch()
+    {
+        if (!PlayerPrefs.HasKey("treetarget")) SavedProgress();
+        Start(Level);
+        Do("wait 6", "press Space");
+        Assert.Equal(GameManager.GameState.launched, GameManager.instance.currentState);
+    }
+}
