@@ -6,6 +6,14 @@ public abstract class LevelTest : GameTest
 {
     protected const string Level = "JurassicWorldLevel";
 
+    /// <summary>The analytics object, kept from the first scene as the boot keeps it.</summary>
+    protected LevelTest()
+    {
+        var analytics = new GameObject("GAv3");
+        analytics.AddComponent<GoogleAnalyticsV3>();
+        Object.DontDestroyOnLoad(analytics);
+    }
+
     protected static GameObject Dino { get { return GameManager.instance.mCurrentDinoGO; } }
 
     protected static DinosaurController Controller { get { return GameManager.instance.mCurrentDinoController; } }

@@ -37,6 +37,7 @@ namespace UnityEngine
         /// <summary>Back to a fresh start: no objects, time at 0, preferences read again from their file.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects.ToList()) DestroyNow(go);
             objects.Clear(); components.Clear(); startQueue.Clear(); invokes.Clear();
             coroutines.Clear(); loads.Clear(); destroys.Clear();
             pendingLevel = null; building = 0;
