@@ -71,6 +71,9 @@ public class TitleTests : GameTest
         Assert.True(help.gameObject.activeSelf);
         Assert.Equal(new[] { true, false, false }, help.mPages.Select(p => p.activeSelf));
         Assert.Contains("analytics: screen HelpMenu", Out.ToString());
+        var blocker = Get<EmptyGraphic>("ClickBlocker").vertices;
+        Assert.Equal(4, blocker.Count);
+        Assert.All(blocker, v => Assert.Equal(Vector3.one, v.position));
 
         Do("call HelpManager ChangePage true");
         Assert.Equal(new[] { false, false, true }, help.mPages.Select(p => p.activeSelf));
