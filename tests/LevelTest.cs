@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,12 @@ public abstract class LevelTest : GameTest
     protected static GameObject Dino { get { return GameManager.instance.mCurrentDinoGO; } }
 
     protected static DinosaurController Controller { get { return GameManager.instance.mCurrentDinoController; } }
+
+    /// <summary>The pickup, not the screens' icon of the same name.</summary>
+    protected static GameObject Pickup(string name)
+    {
+        return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<PickUp>());
+    }
 
     /// <summary>A player who has played before: tier 1 parts, base stats 1, the tree tutorial done.</summary>
     protected static void SavedProgress()

@@ -6,9 +6,6 @@ public class ObstacleTests : LevelTest
 {
     static T Of<T>(string name) where T : Component { return Go(name).GetComponent<T>(); }
 
-    /// <summary>The pickup, not the end screen's icon of the same name.</summary>
-    static GameObject Pickup(string name) { return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<PickUp>()); }
-
     /// <summary>The rage change that EnrageDinosaur's tween applies on the next frame.</summary>
     static float RageAfter(System.Action hit)
     {
