@@ -19,51 +19,51 @@ public static partial class Scenes
 
     static void LevelObstacles(GameManager gm)
     {
-        GameObject fence = At(Physical("Fence", null, true, false), 50);
+        GameObject fence = At(Physical("Fence", null, false), 50);
         Obstacle(fence, 10, 50).mIsFence = true;
-        for (int i = 0; i < 3; i++) Physical("FencePiece" + i, fence.transform, false, true, false);
+        for (int i = 0; i < 3; i++) Physical("FencePiece" + i, fence.transform, true, false);
 
-        Obstacle(At(Physical("Tree", null, false, false), 60), 5, 20);
-        Obstacle(At(Physical("Mud", null, true, false), 70), 8, 0);
+        Obstacle(At(Physical("Tree", null, false), 60), 5, 20);
+        Obstacle(At(Physical("Mud", null, false), 70), 8, 0);
 
         GameObject row = At(Obj("ElectricFences"), 120);
         for (int i = 0; i < 2; i++)
         {
-            GameObject electric = Physical("ElectricFence" + i, row.transform, false, false);
+            GameObject electric = Physical("ElectricFence" + i, row.transform, false);
             Obstacle o = Obstacle(electric, 0, 0);
             o.mIsElectric = true;
             o.mRageDecreasePercentageOfMax = 20;
             o.mElectricityGO = Obj("Electricity", electric.transform);
             Particles("ElectricalShort", electric.transform);
-            Physical("ElectricWire" + i, electric.transform, false, false);
+            Physical("ElectricWire" + i, electric.transform, false);
         }
-        GameObject generator = Physical("Generator", row.transform, false, false);
+        GameObject generator = Physical("Generator", row.transform, false);
         Source(generator, Clip("GeneratorHum"));
         Obstacle(generator, 10, 100).mIsGenerator = true;
-        Physical("GeneratorBox", generator.transform, false, false);
+        Physical("GeneratorBox", generator.transform, false);
 
-        GameObject bad = At(Physical("BadObstacle", null, true, false), 150);
+        GameObject bad = At(Physical("BadObstacle", null, false), 150);
         Obstacle(bad, 5, 30);
         Add<BadObstacle>(bad).rageDecreasePercentageOfMax = 20;
-        Physical("BadObstaclePiece", bad.transform, false, true);
+        Physical("BadObstaclePiece", bad.transform, true);
         Particles("BadObstacleSparks", bad.transform);
 
-        GameObject rock = At(Physical("Rock", null, false, false), 170);
+        GameObject rock = At(Physical("Rock", null, false), 170);
         Obstacle(rock, 5, 20);
-        Add<ObstacleChild>(Physical("RockPiece", rock.transform, false, true));
+        Add<ObstacleChild>(Physical("RockPiece", rock.transform, true));
 
-        Physical("Ball", At(Obj("gyroball"), 200).transform, false, true);
+        Physical("Ball", At(Obj("gyroball"), 200).transform, true);
 
         for (int i = 0; i < 3; i++)
         {
-            PickUp stud = Add<PickUp>(At(Physical("Stud" + i, null, true, false), 80 + i * 5));
+            PickUp stud = Add<PickUp>(At(Physical("Stud" + i, null, false), 80 + i * 5));
             stud.mType = PickUp.PickUpType.stud;
             stud.studAmount = 10;
             stud.mShouldSpin = true;
         }
         foreach (string name in new[] { "Legs2", "Head3", "Body4" })
         {
-            GameObject go = At(Physical(name, null, true, false), 250);
+            GameObject go = At(Physical(name, null, false), 250);
             PickUp upgrade = Add<PickUp>(go);
             upgrade.mType = PickUp.PickUpType.upgrade;
             upgrade.mUpgradeType.type = (UpgradeType.Upgrade)System.Enum.Parse(typeof(UpgradeType.Upgrade), name);
@@ -76,16 +76,16 @@ public static partial class Scenes
 
         GameObject targets = Obj("ObjTargets");
         foreach (string name in new[] { "treetarget", "gyrotarget", "fencetarget", "secondfencetarget" })
-            Physical(name, targets.transform, true, false);
+            Physical(name, targets.transform, false);
 
         GameObject trap = At(Obj("CageTrap"), 300);
         Add<Animator>(trap);
-        GameObject cage = Physical("Cage", trap.transform, true, false);
-        for (int i = 0; i < 2; i++) Physical("CageBar" + i, cage.transform, false, true, false).rigidbody.useGravity = false;
+        GameObject cage = Physical("Cage", trap.transform, false);
+        for (int i = 0; i < 2; i++) Physical("CageBar" + i, cage.transform, true, false).rigidbody.useGravity = false;
         Particles("CageSparks", cage.transform);
         Add<Cage>(cage);
 
-        Add<KillVolume>(At(Physical("KillVolume", null, true, false), 400));
+        Add<KillVolume>(At(Physical("KillVolume", null, false), 400));
 
         Add<MiniFigAnimationCalls>(Obj("MiniFig"));
         GameObject sign = Obj("SortedSign");
@@ -104,14 +104,14 @@ public static partial class Scenes
     /// <summary>The hero test scene that PlayerAI loads again when the hero dies.</summary>
     static void Hero()
     {
-        GameObject hero = Physical("Batman", null, false, true);
+        GameObject hero = Physical("Batman", null, true);
         Add<Animator>(hero);
         Add<PlayerAI>(hero);
-        Physical("Sword", hero.transform, false, false).transform.localPosition = new Vector3(1, 1, 1);
+        Physical("Sword", hero.transform, false).transform.localPosition = new Vector3(1, 1, 1);
         Add<GUIText>(Obj("GUI Text"));
         for (int i = 0; i < 3; i++)
         {
-            GameObject enemy = Physical("Enemy" + i, null, false, true);
+            GameObject enemy = Physical("Enemy" + i, null, true);
             enemy.transform.position = new Vector3(i * 5 - 5, 0, 20);
             Add<Animator>(enemy);
             Add<NavMeshAgent>(enemy);

@@ -24,13 +24,11 @@ public static partial class Scenes
         return c;
     }
 
-    static GameObject Physical(string name, Transform parent, bool trigger, bool body, bool colliderOn = true)
+    static GameObject Physical(string name, Transform parent, bool body, bool colliderOn = true)
     {
         GameObject go = Obj(name, parent);
         Add<MeshRenderer>(go);
-        Collider c = Add<BoxCollider>(go);
-        c.isTrigger = trigger;
-        c.enabled = colliderOn;
+        Add<BoxCollider>(go).enabled = colliderOn;
         if (body) Add<Rigidbody>(go).isKinematic = true;
         return go;
     }
@@ -119,7 +117,7 @@ public static partial class Scenes
         GameObject heli = Engine.MakePrefab(Obj("Helicopter"));
         Add<Helicopter>(heli);
         Obj("Net", heli.transform, false);
-        GameObject fallingNet = Physical("FallingNet", heli.transform, false, true);
+        GameObject fallingNet = Physical("FallingNet", heli.transform, true);
         fallingNet.rigidbody.useGravity = false;
 
         // ------------------------------------------------------------ the HUD and the screens
@@ -353,15 +351,15 @@ public static partial class Scenes
         float[] goalZ = { 612, 1772, 3015 };
         for (int i = 0; i < goalZ.Length; i++)
         {
-            GameObject goal = Physical("Goal" + i, null, true, false);
+            GameObject goal = Physical("Goal" + i, null, false);
             goal.transform.position = new Vector3(0, 0, goalZ[i]);
             Obj("GoalTarget", goal.transform, false);
             Cam("GoalCamera", goal.transform, false);
             for (int p = 0; p < 2; p++)
             {
-                GameObject piece = Physical("GoalPiece" + p, goal.transform, false, true);
+                GameObject piece = Physical("GoalPiece" + p, goal.transform, true);
                 Add<Obstacle>(piece).mDisableWhenInvisible = false;
-                Physical("GoalPieceBit", piece.transform, false, true, false);
+                Physical("GoalPieceBit", piece.transform, true, false);
             }
             gm.mGoals.Add(goal);
             Transform spot = Obj("GoalSpot" + i).transform;

@@ -143,7 +143,7 @@ public class HeroSoundTests : GameTest
         PlayerPrefs.SetInt("BodyCurrent", 3);
         Start("JurassicWorldLevel");
         Do("wait 0.1");
-        Assert.True(GameManager.instance.mCurrentDinoGO.transform.Find("Cube"));
+        Assert.True(GameManager.instance.mCurrentDinoGO.transform.FindChild("Cube"));
         DinosaurController dino = GameManager.instance.mCurrentDinoGO.GetComponent<DinosaurController>();
         AudioSource effects = Get<AudioSource>("SoundManager");
         dino.PlayDustParticle();

@@ -46,12 +46,6 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -87,8 +81,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return children.FirstOrDefault(c => c.name == name); }
 
-        public Transform Find(string name) { return FindChild(name); }
-
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
     }
 
@@ -112,7 +104,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
     public class CapsuleCollider : Collider
@@ -135,7 +126,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 normal;
-        public Vector3 point;
     }
 
     [Serializable]
@@ -275,7 +265,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public float pitch = 1;
-        public bool loop;
         public bool isPlaying { get; private set; }
         /// <summary>The clips PlayOneShot has played, in order.</summary>
         public List<AudioClip> oneShots = new List<AudioClip>();
@@ -301,8 +290,7 @@ namespace UnityEngine
 
         List<Particle> particles = new List<Particle>();
         public bool isPlaying { get; private set; }
-        /// <summary>How many particles Play emits at once.</summary>
-        public int burst = 5;
+        const int Burst = 5;
 
         internal override void OnAdded()
         {
@@ -316,11 +304,9 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            for (int i = 0; i < burst; i++)
+            for (int i = 0; i < Burst; i++)
                 particles.Add(new Particle { position = transform.position, velocity = new Vector3(Random.Range(-1f, 1f), 1, Random.Range(-1f, 1f)) });
         }
-
-        public void Stop() { isPlaying = false; }
 
         public int GetParticles(Particle[] array)
         {

@@ -120,8 +120,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return Live().OfType<T>().FirstOrDefault(); }
 
-        public Component GetComponent(Type type) { return Live().FirstOrDefault(type.IsInstanceOfType); }
-
         public T[] GetComponents<T>() { return Live().OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
@@ -161,15 +159,10 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-
-        public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
 
         public AudioSource audio { get { return gameObject.audio; } }
         public Renderer renderer { get { return gameObject.renderer; } }
