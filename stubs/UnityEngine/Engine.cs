@@ -165,10 +165,10 @@ namespace UnityEngine
         {
             var list = new List<Component>();
             Collect(go, list);
+            var awake = list.OfType<MonoBehaviour>().Where(mb => mb.awoken).ToList();
             Awaken(list);
-            foreach (Component c in list)
-                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed && mb.enabled && c.gameObject.activeInHierarchy)
-                    mb.OnBecameEnabled();
+            foreach (MonoBehaviour mb in awake)
+                if (!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) mb.OnBecameEnabled();
         }
 
         internal static void Deactivated(GameObject go)
@@ -266,12 +266,9 @@ namespace UnityEngine
             return co;
         }
 
-        static readonly Dictionary<Coroutine, object> waits = new Dictionary<Coroutine, object>();
-
         static void Resume(Coroutine co)
         {
-            if (!co.owner || !co.owner.gameObject.activeInHierarchy) { Finish(co); return; }
-            waits.TryGetValue(co, out object wait);
+            object wait = co.wait;
             if (wait is float until && Time.time < until) return;
             if (wait is AsyncOperation op && !op.isDone) return;
             if (wait is Coroutine inner && !inner.done) return;
@@ -294,7 +291,7 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                waits[co] = y is WaitForSeconds w ? Time.time + w.seconds : y;
+                co.wait = y is WaitForSeconds w ? Time.time + w.seconds : y;
                 return;
             }
             Finish(co);
@@ -304,7 +301,6 @@ namespace UnityEngine
         {
             co.done = true;
             coroutines.Remove(co);
-            waits.Remove(co);
         }
 
         // ---------------------------------------------------------------- scenes

@@ -210,6 +210,7 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
+        internal object wait;
         internal bool done;
     }
 
