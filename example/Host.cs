@@ -87,6 +87,11 @@ public static class Host
                     Print(root.transform, 1);
                 return;
         }
+        if (!new[] { "call", "visible", "move", "get", "collide", "trigger" }.Contains(w[0]))
+        {
+            Console.WriteLine("unknown command: " + w[0]);
+            return;
+        }
         GameObject a = Find(w[1]);
         if (a == null)
         {
@@ -115,7 +120,6 @@ public static class Host
                 else Engine.Trigger(a, b);
                 return;
         }
-        Console.WriteLine("unknown command: " + w[0]);
     }
 
     static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
