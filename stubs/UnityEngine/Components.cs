@@ -46,8 +46,6 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position, scale = lossyScale;
@@ -133,7 +131,6 @@ namespace UnityEngine
     {
         public int value;
         public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
 
     public static class Physics
@@ -182,7 +179,7 @@ namespace UnityEngine
 
     public class Texture : Object { }
 
-    public class RenderTexture : Texture { public RenderTexture(string name) { this.name = name; } }
+    public class RenderTexture : Texture { }
 
     /// <summary>A movie that never shows a frame: it plays until stopped.</summary>
     public class MovieTexture : Texture

@@ -337,7 +337,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- copies and destruction
 
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3 position, Quaternion rotation)
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null) throw new NotSupportedException("Instantiate takes a GameObject or a Component");
@@ -345,8 +345,8 @@ namespace UnityEngine
             int first = components.Count;
             GameObject copy = CloneTree(source, map, null);
             copy.name = source.name + "(Clone)";
-            if (position.HasValue) copy.transform.position = position.Value;
-            if (rotation.HasValue) copy.transform.rotation = rotation.Value;
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             foreach (Object o in map.Values)
                 if (o is Component c && !(c is Transform)) Remap(c, map);
             Awaken(components.Skip(first).ToList());
@@ -423,7 +423,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || !f.IsPublic || f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
                     if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));

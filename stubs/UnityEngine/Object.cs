@@ -35,8 +35,6 @@ namespace UnityEngine
 
         internal Object CloneRaw() { return (Object)MemberwiseClone(); }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Engine.Clone(original, position, rotation);
@@ -69,8 +67,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
-
-        public GameObject() : this("New Game Object") { }
 
         /// <summary>Passing typeof(RectTransform) gives the object a RectTransform, as for UI objects.</summary>
         public GameObject(string name, params Type[] types)
@@ -226,9 +222,6 @@ namespace UnityEngine
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
