@@ -104,7 +104,8 @@ public static class Host
                 Call(a, w[2], w.Count > 3 ? Argument(w[3]) : null);
                 return;
             case "visible":
-                Engine.SetVisible(a, bool.Parse(w[2]));
+                if (!a.renderer) Console.WriteLine(w[1] + " has no renderer");
+                else { a.renderer.inView = bool.Parse(w[2]); Engine.Step(); }
                 return;
             case "move":
                 a.transform.position = new Vector3(Number(w[2]), Number(w[3]), Number(w[4]));
@@ -116,8 +117,8 @@ public static class Host
             case "trigger":
                 GameObject b = Find(w[2]);
                 if (b == null) Console.WriteLine("no object named " + w[2]);
-                else if (w[0] == "collide") Engine.Collide(a, b);
-                else Engine.Trigger(a, b);
+                else if (!(w[0] == "collide" ? Engine.Collide(a, b) : Engine.Trigger(a, b)))
+                    Console.WriteLine("skipped: a disabled collider or an inactive object takes no " + w[0]);
                 return;
         }
     }

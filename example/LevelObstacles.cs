@@ -48,7 +48,7 @@ public static partial class Scenes
         Physical("BadObstaclePiece", bad.transform, true);
         Particles("BadObstacleSparks", bad.transform);
 
-        GameObject rock = At(Physical("Rock", null, false), 170);
+        GameObject rock = At(Physical("Rock", null, false), 220);
         Obstacle(rock, 5, 20);
         Add<ObstacleChild>(Physical("RockPiece", rock.transform, true));
 
@@ -81,7 +81,7 @@ public static partial class Scenes
         GameObject trap = At(Obj("CageTrap"), 300);
         Add<Animator>(trap);
         GameObject cage = Physical("Cage", trap.transform, false);
-        for (int i = 0; i < 2; i++) Physical("CageBar" + i, cage.transform, true, false).rigidbody.useGravity = false;
+        for (int i = 0; i < 2; i++) Physical("CageBar" + i, cage.transform, true, false, false).rigidbody.useGravity = false;
         Particles("CageSparks", cage.transform);
         Add<Cage>(cage);
 
@@ -94,24 +94,29 @@ public static partial class Scenes
         sorting.mSortingLayer = "Foreground";
         sorting.mSortingOrder = 3;
         ParticleSystem sparks = Particles("StudParticles", null);
-        sparks.Play();
+        sparks.playOnAwake = true;
         Add<MoveParticlesToLocation>(sparks.gameObject).mVelocityFactor = 10;
         ObjectPainter painter = Add<ObjectPainter>(Obj("ObjectPainter"));
         painter.objectToPaint = fence;
         painter.maxRotation = new Vector3(0, 360, 0);
+
+        // The main camera sees the ground segments that LevelManager turns on at the start; what
+        // stands on the farther ones starts out of view.
+        foreach (GameObject go in Engine.SceneObjects())
+            if (go.renderer && go.transform.position.z >= 200) go.renderer.inView = false;
     }
 
     /// <summary>The hero test scene that PlayerAI loads again when the hero dies.</summary>
     static void Hero()
     {
-        GameObject hero = Physical("Batman", null, true);
+        GameObject hero = Physical("Batman", null, true, kinematic: false);
         Add<Animator>(hero);
         Add<PlayerAI>(hero);
         Physical("Sword", hero.transform, false).transform.localPosition = new Vector3(1, 1, 1);
         Add<GUIText>(Obj("GUI Text"));
         for (int i = 0; i < 3; i++)
         {
-            GameObject enemy = Physical("Enemy" + i, null, true);
+            GameObject enemy = Physical("Enemy" + i, null, true, kinematic: false);
             enemy.transform.position = new Vector3(i * 5 - 5, 0, 20);
             Add<Animator>(enemy);
             Add<NavMeshAgent>(enemy);

@@ -24,12 +24,12 @@ public static partial class Scenes
         return c;
     }
 
-    static GameObject Physical(string name, Transform parent, bool body, bool colliderOn = true)
+    static GameObject Physical(string name, Transform parent, bool body, bool colliderOn = true, bool kinematic = true)
     {
         GameObject go = Obj(name, parent);
         Add<MeshRenderer>(go);
         Add<BoxCollider>(go).enabled = colliderOn;
-        if (body) Add<Rigidbody>(go).isKinematic = true;
+        if (body) Add<Rigidbody>(go).isKinematic = kinematic;
         return go;
     }
 
@@ -66,7 +66,7 @@ public static partial class Scenes
     static GameObject Blast(string name)
     {
         GameObject blast = Engine.MakePrefab(Obj(name));
-        Add<ParticleSystem>(blast);
+        Add<ParticleSystem>(blast).playOnAwake = true;
         Source(blast);
         return blast;
     }
@@ -124,7 +124,7 @@ public static partial class Scenes
         GameObject canvas = Ui("Canvas", null, 1024, 768);
         GameObject hud = Ui("HUD", canvas.transform);
         Image rageBar = Img("RageBar", hud.transform);
-        Source(rageBar.gameObject, Clip("RageLoop"));
+        Source(rageBar.gameObject, Clip("RageLoop")).playOnAwake = true;
         GameObject arrowKeys = Ui("ArrowKeys", hud.transform);
         RageBarAudio rageAudio = Add<RageBarAudio>(rageBar.gameObject);
         rageAudio.clip = Clip("RageTick");

@@ -201,7 +201,7 @@ public class HeroSoundTests : GameTest
         Assert.True(hint.activeSelf);
         Do("wait 15");
         Assert.Equal(GameManager.GameState.preLaunch, GameManager.instance.currentState);
-        rage.Play();
+        Assert.True(rage.isPlaying);
         Do("press Space", "wait 0.1");
         Assert.False(rage.isPlaying);
         Do("wait 4.8");

@@ -36,6 +36,7 @@ public class ObstacleTests : LevelTest
         Assert.Equal(50, GameManager.instance.mCurrentPoints);
         Assert.StartsWith("FenceBreak", Go("BlastParticle(Clone)").audio.clip.name);
         Assert.True(Go("BlastParticle(Clone)").audio.isPlaying);
+        Assert.True(Get<ParticleSystem>("BlastParticle(Clone)").isPlaying);
         Assert.Equal(0, RageAfter(() => Engine.Collide(Dino, Go("FencePiece1"))), 3);
         Do("wait 2.1");
         Assert.Null(Go("BlastParticle(Clone)"));
@@ -52,7 +53,7 @@ public class ObstacleTests : LevelTest
         Assert.Contains("Shock", Controller.mAnim.triggers);
         Assert.InRange(RageAfter(() => Engine.Trigger(Dino, Go("Mud"))), -0.5f, 0);
         Controller.mCurrentRage = Controller.mRageMax - 1;
-        Assert.Equal(1, RageAfter(() => Engine.Collide(Dino, Go("RockPiece"))), 3);
+        Assert.Equal(1, RageAfter(() => Engine.Collide(Dino, Go("Generator"))), 3);
     }
 
     [Fact]
@@ -61,13 +62,11 @@ public class ObstacleTests : LevelTest
         SavedProgress();
         PlayerPrefs.SetInt("Destruction", 20);
         Launch();
+        Assert.True(Of<Obstacle>("ElectricFence1").mElectricityGO.activeSelf);
         Assert.Equal(-ShockCost(20), RageAfter(() => Engine.Collide(Dino, Go("ElectricWire0"))), 3);
         Assert.True(Controller.mShockParticleEffect.GetComponent<ParticleSystem>().particleCount > 0);
         Assert.Equal("ElectricalShort", SoundManager.instance.audio.oneShots.Last().name);
 
-        Do("visible Generator false", "visible Generator true");
-        Assert.True(Of<Obstacle>("ElectricFence1").mIsElectric);
-        Assert.True(Of<Obstacle>("ElectricFence1").mElectricityGO.activeSelf);
         Engine.Collide(Dino, Go("GeneratorBox"));
         Assert.True(Of<AudioSource>("Generator").isPlaying);
         foreach (string name in new[] { "ElectricFence0", "ElectricFence1" })
@@ -79,6 +78,10 @@ public class ObstacleTests : LevelTest
         }
         Assert.InRange(RageAfter(() => Engine.Collide(Dino, Go("ElectricWire1"))), -0.5f, 0);
         Assert.DoesNotContain("Shock", Controller.mAnim.triggers.Skip(1));
+
+        Do("visible Generator false", "visible Generator true");
+        Assert.True(Of<Obstacle>("ElectricFence1").mIsElectric);
+        Assert.True(Of<Obstacle>("ElectricFence1").mElectricityGO.activeSelf);
     }
 
     [Fact]
@@ -98,13 +101,12 @@ public class ObstacleTests : LevelTest
     public void ABadObstacleCostsRageOnce()
     {
         Launch();
-        Assert.False(Go("BadObstaclePiece").activeSelf);
+        Assert.True(Go("BadObstaclePiece").activeSelf);
         Assert.Equal(-ShockCost(20), RageAfter(() => Engine.Trigger(Dino, Go("BadObstacle"))), 3);
         Assert.True(Of<BadObstacle>("BadObstacle").mHasBeenHit);
         Assert.False(Of<Collider>("BadObstacle").enabled);
-        Assert.InRange(RageAfter(() => Engine.Trigger(Dino, Go("BadObstacle"))), -0.5f, 0);
+        Assert.False(Engine.Trigger(Dino, Go("BadObstacle")));
         Do("visible BadObstacle false", "visible BadObstacle true");
-        Assert.True(Go("BadObstaclePiece").activeSelf);
         Assert.False(Of<Collider>("BadObstacle").enabled);
     }
 
@@ -114,30 +116,34 @@ public class ObstacleTests : LevelTest
         Launch();
         Engine.Trigger(Go("BadObstacle"), Go("Ball"));
         Assert.True(Of<BadObstacle>("BadObstacle").mHasBeenDisabled);
-        Do("visible BadObstacle false", "visible BadObstacle true");
-        Assert.False(Of<Collider>("BadObstacle").enabled);
         Assert.Equal(5 * 1.1f, RageAfter(() => Engine.Collide(Dino, Go("BadObstaclePiece"))), 3);
         Assert.Equal(60, GameManager.instance.mCurrentPoints);
         Assert.True(Go("BlastParticle(Clone)"));
+        Do("visible BadObstacle false", "visible BadObstacle true");
+        Assert.False(Of<Collider>("BadObstacle").enabled);
     }
 
     [Fact]
     public void ObstaclesSleepOutOfViewAndWakeInViewThroughTheirPiecesToo()
     {
         Launch();
-        Do("visible Tree false");
+        Do("visible Tree false", "collide Dinosaur(Clone) Tree");
         Assert.False(Of<Collider>("Tree").enabled);
         Assert.False(Of<Obstacle>("Tree").visibleAndActive);
+        Assert.Contains("skipped", Out.ToString());
+        Assert.Equal(0, GameManager.instance.mCurrentPoints);
         Do("visible Tree true");
         Assert.True(Of<Collider>("Tree").enabled);
 
-        Do("visible RockPiece false");
+        // The rock stands on a far ground segment: asleep from the start until seen.
         Assert.False(Of<Obstacle>("Rock").visibleAndActive);
         Assert.True(Of<Rigidbody>("RockPiece").isKinematic);
         Assert.False(Of<Collider>("Rock").enabled);
         Do("visible RockPiece true");
         Assert.True(Of<Obstacle>("Rock").visibleAndActive);
         Assert.True(Of<Collider>("Rock").enabled);
+        Do("visible RockPiece false");
+        Assert.False(Of<Obstacle>("Rock").visibleAndActive);
     }
 
     [Fact]

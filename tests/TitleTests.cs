@@ -18,7 +18,9 @@ public class TitleTests : GameTest
     {
         Start("Logo");
         Image fade = Go("FadeImage").GetComponent<Image>();
-        Do("wait 4.5");
+        Do("wait 0.5");
+        Assert.Equal(0, fade.color.a);
+        Do("wait 4");
         Assert.Equal("Logo", Application.loadedLevelName);
         Assert.InRange(fade.color.a, 0.4f, 0.6f);
 

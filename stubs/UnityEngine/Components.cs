@@ -96,7 +96,8 @@ namespace UnityEngine
         /// <summary>What AddForce has added, since there is no simulation to spend it.</summary>
         public Vector3 force;
 
-        public void AddForce(Vector3 f) { force += f; }
+        /// <summary>A kinematic body takes no force.</summary>
+        public void AddForce(Vector3 f) { if (!isKinematic) force += f; }
     }
 
     public class Collider : Component
@@ -147,8 +148,10 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material;
-        /// <summary>Set by the host, which also sends OnBecameVisible and OnBecameInvisible.</summary>
-        public bool isVisible = true;
+        /// <summary>Whether a camera has it in view: set by the host; the engine renders it at the end of a frame.</summary>
+        public bool inView = true;
+        /// <summary>False until its first render; the engine sends OnBecameVisible and OnBecameInvisible as it changes.</summary>
+        public bool isVisible { get; internal set; }
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -262,6 +265,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public float pitch = 1;
+        public bool playOnAwake;
         public bool isPlaying { get; private set; }
         /// <summary>The clips PlayOneShot has played, in order.</summary>
         public List<AudioClip> oneShots = new List<AudioClip>();
@@ -269,6 +273,8 @@ namespace UnityEngine
         internal override void OnCloned() { oneShots = new List<AudioClip>(oneShots); }
 
         bool CanPlay { get { return enabled && gameObject.activeInHierarchy; } }
+
+        internal override void OnBecameEnabled() { if (playOnAwake) Play(); }
 
         public void Play() { if (CanPlay) isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -286,6 +292,7 @@ namespace UnityEngine
         }
 
         List<Particle> particles = new List<Particle>();
+        public bool playOnAwake;
         public bool isPlaying { get; private set; }
         const int Burst = 5;
 
@@ -295,6 +302,8 @@ namespace UnityEngine
         }
 
         internal override void OnCloned() { particles = new List<Particle>(particles); }
+
+        internal override void OnBecameEnabled() { if (playOnAwake) Play(); }
 
         public int particleCount { get { return particles.Count; } }
 

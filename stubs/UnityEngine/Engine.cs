@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop, scenes, time, input and saved preferences. The host
-// program (the example) registers scene builders, steps frames and raises the physics and
-// visibility events; the engine side sends the scripts their messages as Unity does.
+// program (the example) registers scene builders, steps frames, raises the physics events and says
+// what is in a camera's view; the engine side sends the scripts their messages as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,7 +73,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- frames
 
-        /// <summary>Runs one frame: Starts, Updates, invokes, coroutines, loads, destroys, a level load.</summary>
+        /// <summary>Runs one frame: Starts, Updates, invokes, coroutines, loads, destroys, the render, a level load.</summary>
         public static void Step()
         {
             Time.Advance(FrameLength);
@@ -109,6 +109,7 @@ namespace UnityEngine
                 destroys.Remove(d);
                 DestroyNow(d.obj);
             }
+            foreach (Renderer r in LiveComponents().OfType<Renderer>()) Render(r);
             if (pendingLevel != null)
             {
                 string level = pendingLevel;
@@ -116,6 +117,18 @@ namespace UnityEngine
                 LoadScene(level);
             }
             Input.EndFrame();
+        }
+
+        /// <summary>
+        /// The frame's render: a renderer in a camera's view (Renderer.inView), enabled and active is
+        /// visible from its first render on; OnBecameVisible and OnBecameInvisible tell of a change.
+        /// </summary>
+        static void Render(Renderer r)
+        {
+            bool seen = r.inView && r.enabled && r.gameObject.activeInHierarchy;
+            if (seen == r.isVisible) return;
+            r.isVisible = seen;
+            if (r.gameObject.activeInHierarchy) Send(r.gameObject, seen ? "OnBecameVisible" : "OnBecameInvisible", new object[0]);
         }
 
         public static void Run(float seconds)
@@ -143,7 +156,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Awake on the components whose object is active in the scene; their Start is queued.</summary>
+        /// <summary>
+        /// Awake on the scripts whose object is active in the scene, their Start queued; the built-in
+        /// components are enabled (play on awake).
+        /// </summary>
         internal static void Awaken(List<Component> list)
         {
             if (building > 0) return;
@@ -158,6 +174,7 @@ namespace UnityEngine
                     Message(mb, "Awake");
                     if (!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) mb.OnBecameEnabled();
                 }
+                else if (!(c is Behaviour b) || b.enabled) c.OnBecameEnabled();
             }
         }
 
@@ -320,8 +337,10 @@ namespace UnityEngine
             building++;
             try { builder(); }
             finally { building--; }
+            bool firstScene = Application.loadedLevelName == null;
             Application.loadedLevelName = name;
             Awaken(components.Skip(first).ToList());
+            if (firstScene) return;
             foreach (MonoBehaviour mb in LiveComponents().OfType<MonoBehaviour>().Where(m => m.gameObject.activeInHierarchy))
                 Message(mb, "OnLevelWasLoaded", sceneOrder.IndexOf(name));
         }
@@ -468,29 +487,35 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- host events
 
-        /// <summary>A collision between two objects: OnCollisionEnter and OnCollisionStay to both, each told of the other.</summary>
-        public static void Collide(GameObject a, GameObject b)
+        /// <summary>Whether the physics reaches the object: an enabled collider on an active object.</summary>
+        static bool Touchable(GameObject go)
         {
+            Collider c = go.GetComponent<Collider>();
+            return c && c.enabled && go.activeInHierarchy;
+        }
+
+        /// <summary>
+        /// A collision between two objects: OnCollisionEnter and OnCollisionStay to both, each told of
+        /// the other. None, and false, where either one is out of the physics' reach.
+        /// </summary>
+        public static bool Collide(GameObject a, GameObject b)
+        {
+            if (!Touchable(a) || !Touchable(b)) return false;
             foreach (string message in new[] { "OnCollisionEnter", "OnCollisionStay" })
             {
                 Send(a, message, new object[] { new Collision(b) });
                 Send(b, message, new object[] { new Collision(a) });
             }
+            return true;
         }
 
-        /// <summary>A trigger contact: OnTriggerEnter to both, each given the other's collider.</summary>
-        public static void Trigger(GameObject a, GameObject b)
+        /// <summary>A trigger contact: OnTriggerEnter to both, each given the other's collider; as Collide, none out of reach.</summary>
+        public static bool Trigger(GameObject a, GameObject b)
         {
+            if (!Touchable(a) || !Touchable(b)) return false;
             Send(a, "OnTriggerEnter", new object[] { b.GetComponent<Collider>() });
             Send(b, "OnTriggerEnter", new object[] { a.GetComponent<Collider>() });
-        }
-
-        /// <summary>The object's renderer comes into or goes out of a camera's view.</summary>
-        public static void SetVisible(GameObject go, bool visible)
-        {
-            Renderer r = go.GetComponent<Renderer>();
-            if (r) r.isVisible = visible;
-            Send(go, visible ? "OnBecameVisible" : "OnBecameInvisible", new object[0]);
+            return true;
         }
     }
 
