@@ -24,6 +24,17 @@ public static class Host
         return all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault();
     }
 
+    /// <summary>
+    /// For the physics commands: the run's dinosaur before its preview copies, then an active object
+    /// with an enabled collider before others of the same name (a pickup before its screen icon).
+    /// </summary>
+    static GameObject FindTouchable(string name)
+    {
+        GameObject dino = GameManager.instance ? GameManager.instance.mCurrentDinoGO : null;
+        if (dino && dino.name == name) return dino;
+        return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.collider && g.collider.enabled) ?? Find(name);
+    }
+
     static List<string> Split(string line)
     {
         var words = new List<string>();
@@ -52,7 +63,7 @@ public static class Host
         {
             Run(w);
         }
-        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
+        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
         {
             Console.WriteLine("cannot read: " + line + " (" + e.Message + ")");
         }
@@ -87,12 +98,12 @@ public static class Host
                     Print(root.transform, 1);
                 return;
         }
-        if (!new[] { "call", "visible", "move", "get", "collide", "trigger" }.Contains(w[0]))
+        if (!new[] { "call", "visible", "move", "get", "set", "collide", "trigger" }.Contains(w[0]))
         {
             Console.WriteLine("unknown command: " + w[0]);
             return;
         }
-        GameObject a = Find(w[1]);
+        GameObject a = w[0] == "collide" || w[0] == "trigger" ? FindTouchable(w[1]) : Find(w[1]);
         if (a == null)
         {
             Console.WriteLine("no object named " + w[1]);
@@ -113,9 +124,12 @@ public static class Host
             case "get":
                 Console.WriteLine(w[1] + " " + w[2] + " = " + Show(Get(a, w[2])));
                 return;
+            case "set":
+                Set(a, w[2], w[3]);
+                return;
             case "collide":
             case "trigger":
-                GameObject b = Find(w[2]);
+                GameObject b = FindTouchable(w[2]);
                 if (b == null) Console.WriteLine("no object named " + w[2]);
                 else if (!(w[0] == "collide" ? Engine.Collide(a, b) : Engine.Trigger(a, b)))
                     Console.WriteLine("skipped: a disabled collider or an inactive object takes no " + w[0]);
@@ -139,6 +153,11 @@ public static class Host
         if (scripts.Count == 0) Console.WriteLine("no script on " + target.name + " has " + method);
         foreach (MonoBehaviour mb in scripts)
         {
+            if (arg == null && !Engine.HasMethod(mb, method, 0))
+            {
+                Console.WriteLine(mb.GetType().Name + "." + method + " needs an argument");
+                continue;
+            }
             try
             {
                 if (arg == null) Engine.Call(mb, method); else Engine.Call(mb, method, arg);
@@ -158,20 +177,34 @@ public static class Host
         if (value == null) throw new ArgumentException(go.name + " has no " + parts[0]);
         foreach (string member in parts.Skip(1))
         {
-            const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            Type t = value.GetType();
-            FieldInfo f = null;
-            PropertyInfo p = null;
-            for (Type s = t; s != null && f == null && p == null; s = s.BaseType)
-            {
-                f = s.GetField(member, any | BindingFlags.DeclaredOnly);
-                p = f == null ? s.GetProperty(member, any | BindingFlags.DeclaredOnly) : null;
-            }
-            if (f == null && p == null) throw new ArgumentException(t.Name + " has no " + member);
-            value = f != null ? f.GetValue(value) : p.GetValue(value);
+            MemberInfo m = Member(value, member);
+            value = m is FieldInfo f ? f.GetValue(value) : ((PropertyInfo)m).GetValue(value);
             if (value == null) break;
         }
         return value;
+    }
+
+    /// <summary>What the inspector sets: the last member of COMPONENT.MEMBER[.MEMBER...] takes a number, true/false or text.</summary>
+    static void Set(GameObject go, string path, string text)
+    {
+        int last = path.LastIndexOf('.');
+        if (last < 0) throw new ArgumentException(path + " names no member");
+        object owner = Get(go, path.Substring(0, last)) ?? throw new ArgumentException(path.Substring(0, last) + " is null");
+        MemberInfo m = Member(owner, path.Substring(last + 1));
+        if (m is FieldInfo f) f.SetValue(owner, Convert.ChangeType(text, f.FieldType, CultureInfo.InvariantCulture));
+        else ((PropertyInfo)m).SetValue(owner, Convert.ChangeType(text, ((PropertyInfo)m).PropertyType, CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>A field or property of the object, in its type or a base type.</summary>
+    static MemberInfo Member(object owner, string name)
+    {
+        const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = owner.GetType(); t != null; t = t.BaseType)
+        {
+            MemberInfo m = (MemberInfo)t.GetField(name, any) ?? t.GetProperty(name, any);
+            if (m != null) return m;
+        }
+        throw new ArgumentException(owner.GetType().Name + " has no " + name);
     }
 
     static string Show(object v)
@@ -179,6 +212,9 @@ public static class Host
         if (v == null || (v is UnityEngine.Object o && !o)) return "null";
         if (v is IEnumerable e && !(v is string)) return "[" + string.Join(", ", e.Cast<object>().Select(Show)) + "]";
         if (v is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
+        Type t = v.GetType();
+        if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.GetMethod("ToString", Type.EmptyTypes).DeclaringType == typeof(ValueType))
+            return "{" + string.Join(", ", t.GetFields().Select(x => x.Name + " = " + Show(x.GetValue(v)))) + "}";
         return Convert.ToString(v, CultureInfo.InvariantCulture);
     }
 

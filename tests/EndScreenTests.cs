@@ -26,7 +26,7 @@ public class EndScreenTests : LevelTest
     {
         Launch();
         GameManager.instance.mCurrentPoints = points;
-        foreach (string p in pickups) Engine.Trigger(Dino, Pickup(p));
+        foreach (string p in pickups) Do("trigger Dinosaur(Clone) " + p);
         Dino.transform.position += new Vector3(0, 0, distance);
         Until(() => GameManager.instance.currentState == GameManager.GameState.endRun, 40);
     }

@@ -234,6 +234,8 @@ public class HeroSoundTests : GameTest
         Assert.Equal(5, sparks.GetParticles(particles));
         foreach (ParticleSystem.Particle p in particles)
             Assert.Equal(Vector3.Normalize(aim - p.position) * 10, p.velocity);
+        Do("get StudParticles ParticleSystem.particles");
+        Assert.Contains("[{position = " + particles[0].position + ", velocity = " + particles[0].velocity + "}, ", Out.ToString());
         Do("wait 0.3");
         Assert.Equal(30, stud.localEulerAngles.z - angle, 1);
         Do("wait 0.2");

@@ -52,6 +52,17 @@ public class LevelTests : LevelTest
     }
 
     [Fact]
+    public void ATestGoalFlagSetBeforeTheFirstFrameMovesTheDinosaurToItsGoal()
+    {
+        SavedProgress();
+        Start(Level);
+        Do("set GameManager GameManager.mTestGoal2 true", "wait 0.1");
+        Assert.Equal(1, PlayerPrefs.GetInt("CurrentGoal"));
+        Assert.Equal(new Vector3(9, -45, 1772), Dino.transform.position);
+        Assert.True(GameManager.instance.mGoals[1].transform.FindChild("GoalTarget").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void StartWithUpgradeOpensTheUpgradeScreenInsteadOfTheIntro()
     {
         SavedProgress();

@@ -176,7 +176,7 @@ public class ObstacleTests : LevelTest
         Launch();
         Assert.False(Pickup("Head3").activeSelf);
         GameObject legs = Pickup("Legs2");
-        Engine.Trigger(Dino, legs);
+        Do("trigger Dinosaur(Clone) Legs2");
         Assert.Contains(legs, GameManager.instance.mUpgradesCollected);
         Assert.Equal("DiloMat", Controller.mUpgradeParticle.renderer.material.name);
         Assert.Equal("DiloMat", UIManager.instance.mUpgradeParticleOnDisappear.renderer.material.name);
@@ -193,7 +193,7 @@ public class ObstacleTests : LevelTest
         Assert.False(legs.activeSelf);
         Assert.True(UIManager.instance.mUpgradeParticleOnDisappear.isPlaying);
 
-        Engine.Trigger(Dino, Pickup("Body4"));
+        Do("trigger Dinosaur(Clone) Body4");
         Assert.Equal("IrexMat", Controller.mUpgradeParticle.renderer.material.name);
         Engine.Trigger(Dino, Go("treetarget"));
         Assert.Equal(1, PlayerPrefs.GetInt("treetarget"));

@@ -97,6 +97,9 @@ public class TitleTests : GameTest
         Assert.Equal(new[] { "Hover", "Unhover" }, Get<AudioSource>("TitleSceneManager").oneShots.Select(c => c.name));
 
         Image frame = Get<Image>("MuteButtonFrame"), icon = Get<Image>("MuteButton");
+        Do("call TitleSceneManager MuteSound");
+        Assert.Contains("TitleSceneManager.MuteSound needs an argument", Out.ToString());
+        Assert.Equal(1, AudioListener.volume);
         Do("call TitleSceneManager MuteSound MuteButton");
         Assert.Equal(0, AudioListener.volume);
         Assert.Equal("AudioOff", icon.sprite.name);

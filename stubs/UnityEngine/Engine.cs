@@ -250,9 +250,10 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasMethod(Component target, string name)
+        /// <summary>Whether the script has the method taking that many arguments; for one, one or none.</summary>
+        public static bool HasMethod(Component target, string name, int args = 1)
         {
-            return Find(target.GetType(), name, 0) != null || Find(target.GetType(), name, 1) != null;
+            return Find(target.GetType(), name, args) != null;
         }
 
         static object Convert(object value, Type to)
