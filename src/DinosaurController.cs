@@ -354,6 +354,7 @@ public class DinosaurController : MonoBehaviour
         {
             EnrageDinosaur(_other.transform.parent.GetComponent<Obstacle>().mRageInc);
             UIManager.instance.AddDestructionPoints(_other.transform.parent.GetComponent<Obstacle>().mPointsInc, _other.transform);
+            _other.transform.parent.GetComponent<Obstacle>().mHasBeenHit = true;
 
             GameObject go = Instantiate(GameManager.instance.mBlastParticle,
                                         _other.transform.position + new Vector3(0.0f, .5f, 3.0f),

@@ -51,8 +51,8 @@ public class Obstacle : MonoBehaviour {
             OnBecameInvisible();
         }
 
-        // A BadObstacle starts with every child hidden; OnBecameVisible shows them again.
-        if (GetComponent<BadObstacle>())
+        // A BadObstacle asleep at start has every child hidden; OnBecameVisible shows them again.
+        if (GetComponent<BadObstacle>() && !visibleAndActive)
         {
             for (int i = 0; i < transform.childCount; i++)
             {

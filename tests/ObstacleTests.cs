@@ -111,6 +111,16 @@ public class ObstacleTests : LevelTest
     }
 
     [Fact]
+    public void ABadObstacleThatNeverSleepsKeepsItsPiecesShown()
+    {
+        SavedProgress();
+        Start(Level);
+        Do("set BadObstacle Obstacle.mDisableWhenInvisible false", "wait 0.1");
+        Assert.True(Of<Obstacle>("BadObstacle").visibleAndActive);
+        Assert.True(Go("BadObstaclePiece").activeSelf);
+    }
+
+    [Fact]
     public void ABadObstacleDisabledByTheGyroballPaysOut()
     {
         Launch();
@@ -119,6 +129,8 @@ public class ObstacleTests : LevelTest
         Assert.Equal(5 * 1.1f, RageAfter(() => Engine.Collide(Dino, Go("BadObstaclePiece"))), 3);
         Assert.Equal(60, GameManager.instance.mCurrentPoints);
         Assert.True(Go("BlastParticle(Clone)"));
+        Assert.InRange(RageAfter(() => Engine.Collide(Dino, Go("BadObstaclePiece"))), -0.5f, 0);
+        Assert.Equal(60, GameManager.instance.mCurrentPoints);
         Do("visible BadObstacle false", "visible BadObstacle true");
         Assert.False(Of<Collider>("BadObstacle").enabled);
     }
