@@ -254,8 +254,9 @@ public class UpgradeManager : MonoBehaviour {
 		PlayerPrefs.SetInt("secondfencetarget", 0);
 		PlayerPrefs.SetInt("startwithupgrade", 0);
 
-		// Both calls read the values just written to PlayerPrefs, so they must stay after the
+		// These calls read the values just written to PlayerPrefs, so they must stay after the
 		// writes.
+		loadCurrentParts();
 		LoadDinosaurParts();
 		loadBarProgress();
 	}
@@ -462,10 +463,23 @@ public class UpgradeManager : MonoBehaviour {
 		}
 	}
 
+	//Takes the equipped parts from the prefs: indexes, part types, modifiers and the play button
+	private void loadCurrentParts() {
+		mCurrentHeadIndex = PlayerPrefs.GetInt("HeadCurrent");
+		mCurrentBodyIndex = PlayerPrefs.GetInt("BodyCurrent");
+		mCurrentLegsIndex = PlayerPrefs.GetInt("LegsCurrent");
+		mCurrentHead.type = (UpgradeType.Upgrade) System.Enum.Parse( typeof(UpgradeType.Upgrade), "Head" + mCurrentHeadIndex);
+		mCurrentBody.type = (UpgradeType.Upgrade) System.Enum.Parse( typeof(UpgradeType.Upgrade), "Body" + mCurrentBodyIndex);
+		mCurrentLegs.type = (UpgradeType.Upgrade) System.Enum.Parse( typeof(UpgradeType.Upgrade), "Legs" + mCurrentLegsIndex);
+		applyEqModifiers();
+		checkForLockedGame();
+	}
+
 	//Handles the getting the name of the object it's on(tells whether or not it's head, body or legs, and set the index
 	//based off of that.
 	public void SelectUpgrade(GameObject _btn) {
 		PlayerPrefs.SetInt(_btn.name.Substring(0, 4) + "Current", int.Parse (_btn.name.Substring(4, 1)));
+		loadCurrentParts();
 		LoadDinosaurParts();
 		loadBarProgress();
 	}

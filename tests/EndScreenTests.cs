@@ -227,6 +227,11 @@ public class EndScreenTests : LevelTest
         Do("wait 1.1", "call UpgradeManager SelectUpgrade Body3");
         Assert.Equal(3, PlayerPrefs.GetInt("BodyCurrent"));
         Assert.Equal("LargeDinosaur(Clone)", UpgradeManager.instance.mCurrentDino.name);
+        Assert.True(Go("BodyLocked").activeSelf);
+        Assert.False(Get<Button>("UpgradePlayGame").interactable);
+        Assert.Equal(3, PlayerPrefs.GetInt("Rage"));
+        Do("call UpgradeManager SwitchBodyPart 1");
+        Assert.Equal(4, PlayerPrefs.GetInt("BodyCurrent"));
 
         Do("call UpgradeManager PlayGame", "wait 0.5");
         Assert.Equal("UpgradeSoftClick", Get<AudioSource>("UpgradeManager").oneShots.Last().name);
