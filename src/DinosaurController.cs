@@ -212,7 +212,7 @@ public class DinosaurController : MonoBehaviour
 
         if (_hit.collider)
         {
-            CameraFollowScript.instance.mCameraUphillOffset = -Vector3.Angle(_hit.normal, _pos) + 90.0f;
+            CameraFollowScript.instance.mCameraUphillOffset = -Vector3.Angle(_hit.normal, transform.forward) + 90.0f;
             
 			if (CameraFollowScript.instance.mCameraUphillOffset > -10.0f)
             {
@@ -340,7 +340,7 @@ public class DinosaurController : MonoBehaviour
         if (PlayerPrefs.GetInt("BodyCurrent") > 2)
             SoundManager.instance.PlayClip(SoundManager.instance.mBigFootSteps[UnityEngine.Random.Range(0, 4)], 1.0f, 1.0f);
         else
-            SoundManager.instance.PlayClip(SoundManager.instance.mBigFootSteps[UnityEngine.Random.Range(0, 2)], 0.75f, 1.0f);
+            SoundManager.instance.PlayClip(SoundManager.instance.mSmallFootSteps[UnityEngine.Random.Range(0, 2)], 0.75f, 1.0f);
     }
 
     void OnCollisionEnter(Collision _other)

@@ -40,6 +40,8 @@ namespace UnityEngine
             set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
+        public Vector3 forward { get { return rotation * new Vector3(0, 0, 1); } }
+
         public Vector3 localEulerAngles
         {
             get { return localRotation.eulerAngles; }
