@@ -208,7 +208,7 @@ public class DinosaurController : MonoBehaviour
         RaycastHit _hit;
         Vector3 _pos = transform.position + new Vector3(0.0f, 1.0f, 0.0f);
 
-        Physics.Raycast(_pos, (mRayPos as Transform).transform.position - _pos, out _hit, 15.0f, (int)mLayerMask);
+        Physics.Raycast(_pos, mRayPos.position - _pos, out _hit, 15.0f, mLayerMask);
 
         if (_hit.collider)
         {
@@ -269,7 +269,7 @@ public class DinosaurController : MonoBehaviour
 
             if (GameManager.instance.currentState == GameManager.GameState.launched)
             {
-                _rage += ((float)PlayerPrefs.GetInt("Rage") / (mRageAdditionDivisor)) * _rage;
+                _rage += (PlayerPrefs.GetInt("Rage") / mRageAdditionDivisor) * _rage;
             }
         }
         else
@@ -370,7 +370,7 @@ public class DinosaurController : MonoBehaviour
         {
             if (_other.transform.parent.GetComponent<Obstacle>().mIsElectric)
             {
-                float _destruction = (float)PlayerPrefs.GetInt("Destruction");
+                float _destruction = PlayerPrefs.GetInt("Destruction");
                 float _rageDec = -mRageMax * _other.transform.parent.GetComponent<Obstacle>().mRageDecreasePercentageOfMax / 100;
                 _rageDec *= ((100.0f - _destruction) / 100.0f);
                 _rageDec *= ((100.0f - _destruction) / 100.0f);
@@ -400,7 +400,7 @@ public class DinosaurController : MonoBehaviour
 
             go.audio.clip = SoundManager.instance.mFenceBreaks[UnityEngine.Random.Range(0, SoundManager.instance.mFenceBreaks.Count)];
             go.audio.volume = UnityEngine.Random.Range(SoundManager.instance.mFenceBreakVol.x, SoundManager.instance.mFenceBreakVol.y);
-            go.audio.pitch = UnityEngine.Random.Range(SoundManager.instance.mFenceBreakPitch.x, SoundManager.instance.mFenceBreakPitch.y) * Time.timeScale * 1.0f;
+            go.audio.pitch = UnityEngine.Random.Range(SoundManager.instance.mFenceBreakPitch.x, SoundManager.instance.mFenceBreakPitch.y) * Time.timeScale;
             go.audio.Play();
 
             Destroy(go, 2.0f);
@@ -563,7 +563,7 @@ public class DinosaurController : MonoBehaviour
         {
             _other.GetComponent<BadObstacle>().mHasBeenHit = true;
             _other.collider.enabled = false;
-            float _destruction = (float)PlayerPrefs.GetInt("Destruction");
+            float _destruction = PlayerPrefs.GetInt("Destruction");
             float _rageDec = -mRageMax * _other.GetComponent<BadObstacle>().rageDecreasePercentageOfMax / 100;
             _rageDec *= ((100.0f - _destruction) / 100.0f);
             _rageDec *= ((100.0f - _destruction) / 100.0f);

@@ -71,8 +71,7 @@ public class TitleSceneManager : MonoBehaviour {
     public void LoadGame()
     {
         // A FirstTime value of 0 means no earlier run; stud and goal progress is then reset to 0.
-        int x = PlayerPrefs.GetInt("FirstTime");
-        if (x == 0)
+        if (PlayerPrefs.GetInt("FirstTime") == 0)
         {
             Debug.Log("FirstTime");
             PlayerPrefs.SetInt("FirstTime", 1);
