@@ -557,7 +557,7 @@ public class UIManager : MonoBehaviour {
               .SetEventCategory("JurassicWorld")
               .SetEventAction("EndGame")
               .SetEventLabel("Distance")
-              .SetEventValue(Mathf.RoundToInt(distanceInterval)));
+              .SetEventValue(distanceInterval));
         }
         
     }
@@ -673,10 +673,9 @@ public class UIManager : MonoBehaviour {
     /// further 0.5 + 0.05 s it flies over 0.5 s to its stat icon, and hideUpgrade runs on arrival.
     /// </summary>
     void spawnUpgrade(GameObject _upgradeGameObject, float _cost, float _durationBetweenSpawns) {
-        float durationBetweenSpawns = _durationBetweenSpawns;
-        float duration1 = 0.5f;
-        float duration2 = 0.05f;
-        float duration3 = 0.5f;
+        float riseDuration = 0.5f;
+        float holdDuration = 0.05f;
+        float flyDuration = 0.5f;
 
         GameObject _upgrade = (GameObject)Instantiate(_upgradeGameObject, Vector3.zero, transform.rotation);
         _upgrade.transform.SetParent(mUpgradeSpawnPosition, false);
@@ -707,9 +706,9 @@ public class UIManager : MonoBehaviour {
             curveAmount = 50;
         }
 
-        iTween.ScaleTo(_upgrade, iTween.Hash("scale", new Vector3(2, 2, 2), "time", duration1, "delay", mUpgradesEarned * durationBetweenSpawns, "easetype", iTween.EaseType.easeOutBack, "onstart", "spinUpgrade", "onstartparams", _upgrade, "onstarttarget", gameObject, "oncomplete", "scaleUpgrade", "oncompleteparams", _upgrade, "oncompletetarget", gameObject));
-        iTween.MoveTo(_upgrade, iTween.Hash("position", _upgrade.transform.localPosition + new Vector3(curveAmount, 100, 0), "time", duration1, "islocal", true, "delay", mUpgradesEarned * durationBetweenSpawns));
-        iTween.MoveTo(_upgrade, iTween.Hash("position", arcadeEndPos, "time", duration3, "delay", (mUpgradesEarned * durationBetweenSpawns) + duration1 + duration2, "easetype", iTween.EaseType.easeInQuint, "oncomplete", "hideUpgrade", "oncompletetarget", gameObject, "oncompleteparams", _upgrade));
+        iTween.ScaleTo(_upgrade, iTween.Hash("scale", new Vector3(2, 2, 2), "time", riseDuration, "delay", mUpgradesEarned * _durationBetweenSpawns, "easetype", iTween.EaseType.easeOutBack, "onstart", "spinUpgrade", "onstartparams", _upgrade, "onstarttarget", gameObject, "oncomplete", "scaleUpgrade", "oncompleteparams", _upgrade, "oncompletetarget", gameObject));
+        iTween.MoveTo(_upgrade, iTween.Hash("position", _upgrade.transform.localPosition + new Vector3(curveAmount, 100, 0), "time", riseDuration, "islocal", true, "delay", mUpgradesEarned * _durationBetweenSpawns));
+        iTween.MoveTo(_upgrade, iTween.Hash("position", arcadeEndPos, "time", flyDuration, "delay", (mUpgradesEarned * _durationBetweenSpawns) + riseDuration + holdDuration, "easetype", iTween.EaseType.easeInQuint, "oncomplete", "hideUpgrade", "oncompletetarget", gameObject, "oncompleteparams", _upgrade));
 
     }
 
@@ -827,7 +826,7 @@ public class UIManager : MonoBehaviour {
 
         for (int i = 0; i < GameManager.instance.mUpgradesCollected.Count; i++)
         {
-            GameObject mCurrentDinoPart = null;
+            GameObject currentDinoPart = null;
 
             // The character at index 4 of the pickup's name picks the creature group, 2, 3 or 4,
             // which maps to prefab offsets 0, 3 and 6. Names shorter than 5 characters or without
@@ -839,18 +838,18 @@ public class UIManager : MonoBehaviour {
                     if (mDiloUpgradesEnd.transform.GetChild(j).name == GameManager.instance.mUpgradesCollected[i].name)
                     {
                         mDiloUpgradesEnd.transform.GetChild(j).gameObject.SetActive(false);
-                        mCurrentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j], Vector3.zero, transform.rotation);
+                        currentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j], Vector3.zero, transform.rotation);
                         // The part is placed on its slot icon, then re-parented to the second end
                         // panel. Because the parent property keeps the world position, the part
                         // starts exactly where the slot icon was.
-                        mCurrentDinoPart.transform.parent = mDiloUpgradesEnd.transform.GetChild(j);
-                        mCurrentDinoPart.transform.localScale = Vector3.one;
-                        mCurrentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
-                        mCurrentDinoPart.transform.parent = mEndGamePanel2.transform;                        
+                        currentDinoPart.transform.parent = mDiloUpgradesEnd.transform.GetChild(j);
+                        currentDinoPart.transform.localScale = Vector3.one;
+                        currentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
+                        currentDinoPart.transform.parent = mEndGamePanel2.transform;                        
                         // Renamed to the prefab name without "(Clone)", since moveDinoParts and
                         // hideDinoPart read characters from this name.
-                        mCurrentDinoPart.transform.name = mUpgradesPrefabs[j].name;
-                        mUpgradesGOs.Add(mCurrentDinoPart);
+                        currentDinoPart.transform.name = mUpgradesPrefabs[j].name;
+                        mUpgradesGOs.Add(currentDinoPart);
                     }
                 }
             }
@@ -861,13 +860,13 @@ public class UIManager : MonoBehaviour {
                     if (mTrexUpgradesEnd.transform.GetChild(j).name == GameManager.instance.mUpgradesCollected[i].name)
                     {
                         mTrexUpgradesEnd.transform.GetChild(j).gameObject.SetActive(false);
-                        mCurrentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j + 3], Vector3.zero, transform.rotation);
-                        mCurrentDinoPart.transform.parent = mTrexUpgradesEnd.transform.GetChild(j);
-                        mCurrentDinoPart.transform.localScale = Vector3.one;
-                        mCurrentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
-                        mCurrentDinoPart.transform.parent = mEndGamePanel2.transform;                        
-                        mCurrentDinoPart.transform.name = mUpgradesPrefabs[j + 3].name;
-                        mUpgradesGOs.Add(mCurrentDinoPart);
+                        currentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j + 3], Vector3.zero, transform.rotation);
+                        currentDinoPart.transform.parent = mTrexUpgradesEnd.transform.GetChild(j);
+                        currentDinoPart.transform.localScale = Vector3.one;
+                        currentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
+                        currentDinoPart.transform.parent = mEndGamePanel2.transform;                        
+                        currentDinoPart.transform.name = mUpgradesPrefabs[j + 3].name;
+                        mUpgradesGOs.Add(currentDinoPart);
                     }
                 }
             }
@@ -878,22 +877,22 @@ public class UIManager : MonoBehaviour {
                     if (mIrexUpgradesEnd.transform.GetChild(j).name == GameManager.instance.mUpgradesCollected[i].name)
                     {
                         mIrexUpgradesEnd.transform.GetChild(j).gameObject.SetActive(false);
-                        mCurrentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j + 6], Vector3.zero, transform.rotation);
-                        mCurrentDinoPart.transform.parent = mIrexUpgradesEnd.transform.GetChild(j);
-                        mCurrentDinoPart.transform.localScale = Vector3.one;
-                        mCurrentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
-                        mCurrentDinoPart.transform.parent = mEndGamePanel2.transform;
-                        mCurrentDinoPart.transform.name = mUpgradesPrefabs[j + 6].name;
-                        mUpgradesGOs.Add(mCurrentDinoPart);
+                        currentDinoPart = (GameObject)Instantiate(mUpgradesPrefabs[j + 6], Vector3.zero, transform.rotation);
+                        currentDinoPart.transform.parent = mIrexUpgradesEnd.transform.GetChild(j);
+                        currentDinoPart.transform.localScale = Vector3.one;
+                        currentDinoPart.transform.localPosition = new Vector3(0, 0, 0);
+                        currentDinoPart.transform.parent = mEndGamePanel2.transform;
+                        currentDinoPart.transform.name = mUpgradesPrefabs[j + 6].name;
+                        mUpgradesGOs.Add(currentDinoPart);
                     }
                 }
             }
 
             // Parts line up 10 units apart from the temporary position, staggered 0.25 s each.
             Vector3 tempPosition = mTempUpgradePosition.position + new Vector3(i * 10, 0, 0);
-            if (mCurrentDinoPart)
+            if (currentDinoPart)
             {
-                iTween.MoveTo(mCurrentDinoPart, iTween.Hash("position", tempPosition, "time", 1, "delay", i * 0.25f, "easetype", iTween.EaseType.easeInQuad));
+                iTween.MoveTo(currentDinoPart, iTween.Hash("position", tempPosition, "time", 1, "delay", i * 0.25f, "easetype", iTween.EaseType.easeInQuad));
             }
         }
     }
@@ -903,7 +902,7 @@ public class UIManager : MonoBehaviour {
 
         // Stat purchases wait about one second per collected part plus one, which is roughly the
         // time for the parts to fly to their buttons.
-        Invoke("animateUpgrades", (mUpgradesGOs.Count * 1) + 1);
+        Invoke("animateUpgrades", mUpgradesGOs.Count + 1);
 
         for (int i = 0; i < mUpgradesGOs.Count; i++)
         {
@@ -930,32 +929,32 @@ public class UIManager : MonoBehaviour {
 
     void hideDinoPart(GameObject _dinoPart) {
         _dinoPart.SetActive(false);
-        GameObject mCurrentButton;
-        GameObject mOtherButton;
+        GameObject currentButton;
+        GameObject otherButton;
 
         if (_dinoPart.name.Substring(7, 1) == "H")
         {
-            mCurrentButton = UpgradeManager.instance.mRightHeadButton;
-            mOtherButton = UpgradeManager.instance.mLeftHeadButton;
+            currentButton = UpgradeManager.instance.mRightHeadButton;
+            otherButton = UpgradeManager.instance.mLeftHeadButton;
             // The last character of the name is parsed as the part number, so names must end in a
             // digit.
             UpgradeManager.instance.SetHeadPart(int.Parse(_dinoPart.name.Substring(_dinoPart.name.Length - 1, 1)));
         }
         else if (_dinoPart.name.Substring(7, 1) == "B")
         {
-            mCurrentButton = UpgradeManager.instance.mRightBodyButton;
-            mOtherButton = UpgradeManager.instance.mLeftBodyButton;
+            currentButton = UpgradeManager.instance.mRightBodyButton;
+            otherButton = UpgradeManager.instance.mLeftBodyButton;
             UpgradeManager.instance.SetBodyPart(int.Parse(_dinoPart.name.Substring(_dinoPart.name.Length - 1, 1)));
         }
         else
         {
-            mCurrentButton = UpgradeManager.instance.mRightLegsButton;
-            mOtherButton = UpgradeManager.instance.mLeftLegsButton;
+            currentButton = UpgradeManager.instance.mRightLegsButton;
+            otherButton = UpgradeManager.instance.mLeftLegsButton;
             UpgradeManager.instance.SetLegsPart(int.Parse(_dinoPart.name.Substring(_dinoPart.name.Length - 1, 1)));
         }
 
-        UpgradeManager.instance.pulseButton(mCurrentButton);
-        UpgradeManager.instance.pulseButton(mOtherButton);
+        UpgradeManager.instance.pulseButton(currentButton);
+        UpgradeManager.instance.pulseButton(otherButton);
         SoundManager.instance.PlayClip(SoundManager.instance.mLoudClick, 1f);       
         mUpgradePlayButton.gameObject.SetActive(true);
         iTween.MoveTo(mUpgradePlayButton, iTween.Hash("position", new Vector3(mUpgradePlayButton.transform.localPosition.x, -176f, mUpgradePlayButton.transform.localPosition.z), "islocal", true, "time", 2, "easetype", iTween.EaseType.easeOutQuad));
@@ -980,7 +979,7 @@ public class UIManager : MonoBehaviour {
             // while the stud flies.
             _studObject.transform.parent = Camera.main.transform;
             iTween.MoveTo(_studObject, iTween.Hash("position", CameraFollowScript.instance.mStudTweenLocation.localPosition, "islocal", true, "time", mStudMovetoUITime, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "destroyStud", "oncompletetarget", gameObject, "oncompleteparams", _studObject));
-            iTween.ScaleTo(_studObject, iTween.Hash("scale", new Vector3(5, 5, 5), "time", mStudMovetoUITime, "easetype", iTween.EaseType.linear, "oncomplete", "destroyfdStud", "oncompletetarget", gameObject, "oncompleteparams", _studObject));
+            iTween.ScaleTo(_studObject, iTween.Hash("scale", new Vector3(5, 5, 5), "time", mStudMovetoUITime, "easetype", iTween.EaseType.linear));
         }
     }
 
@@ -1030,7 +1029,7 @@ public class UIManager : MonoBehaviour {
 
     void tweenDown()
     {
-        iTween.ScaleTo(mStudGO, iTween.Hash("scale", new Vector3(200, 200, 200), "time", 0.1f, "delay", 0, "easetype", iTween.EaseType.linear, "oncomplete", "tweegfgfnDown", "oncompletetarget", gameObject));
+        iTween.ScaleTo(mStudGO, iTween.Hash("scale", new Vector3(200, 200, 200), "time", 0.1f, "delay", 0, "easetype", iTween.EaseType.linear));
     }
 
     void tweenStudUIDown()
